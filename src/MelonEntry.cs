@@ -2,6 +2,8 @@ using HarmonyLib;
 using MelonLoader;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(ShowEnemyHpMod.MelonEntry), "Show Enemy HP", "1.0.0", "telrarex")]
+
 namespace ShowEnemyHpMod
 {
     public sealed class MelonEntry : MelonMod
