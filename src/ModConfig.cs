@@ -72,14 +72,14 @@ internal static class ModConfig
     }
 
     /// <summary>
-    /// Every load starts from defaults, so a key absent from the file takes its default rather than
-    /// its previous value. The font catalog is initialised first so Font can be resolved. Returns
-    /// false only when the file is missing or unreadable. Bad individual lines are logged, keep
-    /// their default, and still give true.
+    /// Every load of a file starts from defaults, so a key absent from the file takes its default
+    /// rather than its previous value; a missing file leaves the values as they were. The font
+    /// catalog is initialised first so Font can be resolved. Returns false only when the file is
+    /// missing or unreadable. Bad individual lines are logged, keep their default, and still give
+    /// true.
     /// </summary>
     private static bool TryLoadFromDisk()
     {
-        ResetToDefaults();
         HpFontCatalog.EnsureInitialized();
 
         var dir = PathsBridge.EnsureUserDataDir();
@@ -89,6 +89,7 @@ internal static class ModConfig
             return false;
         }
 
+        ResetToDefaults();
         try
         {
             foreach (var rawLine in File.ReadAllLines(path))
