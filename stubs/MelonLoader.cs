@@ -12,13 +12,13 @@ public sealed class MelonInfoAttribute : Attribute
 {
     public MelonInfoAttribute(Type type, string name, string version, string author)
     {
-        SystemType = type;
+        ModType = type;
         Name = name;
         Version = version;
         Author = author;
     }
 
-    public Type SystemType { get; }
+    public Type ModType { get; }
     public string Name { get; }
     public string Version { get; }
     public string Author { get; }
@@ -57,7 +57,7 @@ public static class MelonModLoader
         }
 
         Console.WriteLine($"[MelonLoader] Loading {info.Name} v{info.Version} by {info.Author}");
-        var mod = (MelonMod)Activator.CreateInstance(info.SystemType)!;
+        var mod = (MelonMod)Activator.CreateInstance(info.ModType)!;
         mod.LoggerInstance = new MelonLogger(info.Name);
         mod.OnInitializeMelon();
 
@@ -66,6 +66,7 @@ public static class MelonModLoader
         Application.quitting += () =>
         {
             UnityEngine.Object.Destroy(host);
+            Console.WriteLine($"[MelonLoader] Deinitializing {info.Name}");
             mod.OnDeinitializeMelon();
         };
         return mod;

@@ -64,9 +64,9 @@ public class Object
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public sealed class RequireComponent : Attribute
 {
-    public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
+    public RequireComponent(Type requiredComponent) => RequiredType = requiredComponent;
 
-    public Type m_Type0;
+    public Type RequiredType { get; }
 }
 
 public sealed class GameObject : Object
@@ -106,8 +106,8 @@ public sealed class GameObject : Object
 
         foreach (var required in type.GetCustomAttributes<RequireComponent>(true))
         {
-            if (_components.All(c => !required.m_Type0.IsInstanceOfType(c)))
-                AddComponent(required.m_Type0);
+            if (_components.All(c => !required.RequiredType.IsInstanceOfType(c)))
+                AddComponent(required.RequiredType);
         }
 
         var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
