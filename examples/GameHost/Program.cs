@@ -18,7 +18,8 @@ if (args.Length != 1 || args[0] is not ("bepinex" or "melon"))
 
 // The game's fonts: TMP's default and a loaded Noto asset. Its root, and the config's, is the
 // current folder.
-Console.WriteLine($"[Game] fonts: {TMP_Settings.defaultFontAsset.name}, {new TMP_FontAsset { name = "NotoSansSC-Bold SDF" }.name}");
+var noto = new TMP_FontAsset { name = "NotoSansSC-Bold SDF" };
+Console.WriteLine($"[Game] fonts: {TMP_Settings.defaultFontAsset.name}, {noto.name}");
 var manager = new GameObject("EnemyManager").AddComponent<EnemyManager>();
 var mod = typeof(ShowEnemyHpMod.BepInEntry).Assembly;
 if (args[0] == "bepinex")
@@ -88,8 +89,11 @@ static float Number(string text) => float.Parse(text, CultureInfo.InvariantCultu
 
 static Vector3 Position(string[] w, int at) => new(Number(w[at]), Number(w[at + 1]), Number(w[at + 2]));
 
-static Enemy Find(string id) =>
-    Resources.FindObjectsOfTypeAll<Enemy>().FirstOrDefault(e => e.id == uint.Parse(id)) ?? throw new KeyNotFoundException($"no enemy {id}");
+static Enemy Find(string text)
+{
+    var id = uint.Parse(text);
+    return Resources.FindObjectsOfTypeAll<Enemy>().FirstOrDefault(e => e.id == id) ?? throw new KeyNotFoundException($"no enemy {id}");
+}
 
 static IEnumerable<Transform> Children(Transform t) => Enumerable.Range(0, t.childCount).Select(t.GetChild);
 

@@ -20,8 +20,6 @@ public class Object
     /// <summary>Every object not yet destroyed, in creation order.</summary>
     internal static readonly List<Object> Live = new();
 
-    private bool _destroyed;
-
     public Object()
     {
         Live.Add(this);
@@ -41,11 +39,11 @@ public class Object
 
     internal virtual void DestroyNow()
     {
-        _destroyed = true;
+        Destroyed = true;
         Live.Remove(this);
     }
 
-    internal bool Destroyed => _destroyed;
+    internal bool Destroyed { get; private set; }
 
     // Unity's null rule: a destroyed object compares equal to null.
     public static bool operator ==(Object? a, Object? b) =>
@@ -57,7 +55,7 @@ public class Object
 
     public override int GetHashCode() => base.GetHashCode();
 
-    private static bool IsNull(Object? o) => o is null || o._destroyed;
+    private static bool IsNull(Object? o) => o is null || o.Destroyed;
 }
 
 /// <summary>Unity adds the named component first when a component that needs it is added.</summary>
@@ -100,7 +98,7 @@ public sealed class GameObject : Object
         if (type == typeof(RectTransform))
         {
             if (transform is not RectTransform)
-                transform.MoveTo(this, new RectTransform());
+                transform.MoveTo(new RectTransform());
             return transform;
         }
 

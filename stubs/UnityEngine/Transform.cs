@@ -45,7 +45,7 @@ public class Transform : Component
     public void Rotate(Vector3 axis, float angle) => localRotation *= Quaternion.AngleAxis(angle, axis);
 
     /// <summary>Hands this transform's place, parent and children to its replacement.</summary>
-    internal void MoveTo(GameObject owner, Transform replacement)
+    internal void MoveTo(Transform replacement)
     {
         replacement.localPosition = localPosition;
         replacement.localScale = localScale;
@@ -59,7 +59,7 @@ public class Transform : Component
             replacement.children.Add(child);
         }
 
-        owner.Attach(replacement);
+        gameObject.Attach(replacement);
         DestroyNow();
     }
 }
