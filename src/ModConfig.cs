@@ -73,10 +73,10 @@ internal static class ModConfig
 
     /// <summary>
     /// Every load of a file starts from defaults, so a key absent from the file takes its default
-    /// rather than its previous value; a missing file leaves the values as they were. The font
-    /// catalog is initialised first so Font can be resolved. Returns false only when the file is
-    /// missing or unreadable. Bad individual lines are logged, keep their default, and still give
-    /// true.
+    /// rather than its previous value; a missing or unreadable file leaves the values as they
+    /// were. The font catalog is initialised first so Font can be resolved. Returns false only
+    /// when the file is missing or unreadable. Bad individual lines are logged, keep their
+    /// default, and still give true.
     /// </summary>
     private static bool TryLoadFromDisk()
     {
@@ -89,10 +89,11 @@ internal static class ModConfig
             return false;
         }
 
-        ResetToDefaults();
         try
         {
-            foreach (var rawLine in File.ReadAllLines(path))
+            var lines = File.ReadAllLines(path);
+            ResetToDefaults();
+            foreach (var rawLine in lines)
             {
                 if (string.IsNullOrWhiteSpace(rawLine))
                 {
@@ -184,7 +185,6 @@ internal static class ModConfig
         catch (Exception ex)
         {
             LoggerBridge.Error($"[ShowEnemyHP] Failed to read config: {ex.Message}");
-            ResetToDefaults();
             return false;
         }
     }

@@ -45,9 +45,16 @@ public class RuleTests : ModTest
     }
 
     [Fact]
-    public void ConfigSkipsBadLinesTakesKeysInAnyCaseAndLaterDuplicatesAndKeepsValuesWhenTheFileIsGone()
+    public void ConfigSkipsBadLinesTakesKeysInAnyCaseAndLaterDuplicatesAndKeepsValuesWhenTheFileIsUnreadableOrGone()
     {
         StartWith("# Scale = 0.1\n// Scale = 0.1\nScale 0.1\n= 0.1\nScale =\nSCALE = 0.05\nscale = 0.06\nverticaloffset = 1");
+        Assert.Equal((0.06f, 1f), (ModConfig.Scale, ModConfig.VerticalOffset));
+
+        using (new FileStream(ConfigFile, FileMode.Open, FileAccess.Read, FileShare.None))
+        {
+            Assert.False(ModConfig.ReloadFromDisk());
+        }
+
         Assert.Equal((0.06f, 1f), (ModConfig.Scale, ModConfig.VerticalOffset));
 
         File.Delete(ConfigFile);
