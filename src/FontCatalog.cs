@@ -60,7 +60,7 @@ internal static class HpFontCatalog
 
         if (_fonts.Count == 0)
         {
-            LoggerBridge.Warn("[ShowEnemyHP] No TMP.TMP fonts registered (Default/Noto).");
+            LoggerBridge.Warn("[ShowEnemyHP] No TMP fonts registered (Default/Noto).");
         }
     }
 
@@ -147,16 +147,16 @@ internal static class HpFontCatalog
             var defaultAsset = TMP_Settings.defaultFontAsset;
             if (defaultAsset != null)
             {
-                Register(DEFAULT_KEY, defaultAsset, "TMP.TMP default");
+                Register(DEFAULT_KEY, defaultAsset, "TMP default");
             }
             else
             {
-                LoggerBridge.Warn("[ShowEnemyHP] TMP.TMP_Settings.defaultFontAsset is null.");
+                LoggerBridge.Warn("[ShowEnemyHP] TMP_Settings.defaultFontAsset is null.");
             }
         }
         catch (Exception ex)
         {
-            LoggerBridge.Warn($"[ShowEnemyHP] Failed to get TMP.TMP default font: {ex.Message}");
+            LoggerBridge.Warn($"[ShowEnemyHP] Failed to get TMP default font: {ex.Message}");
         }
     }
 
@@ -216,7 +216,7 @@ internal static class HpFontCatalog
             }
         }
 
-        // 3) Fallback: scan TMP.TMP_Settings.fallbackFontAssets (List<TMPro.TMP_FontAsset>)
+        // 3) Fallback: scan TMP_Settings.fallbackFontAssets (List<TMPro.TMP_FontAsset>)
         if (noto == null)
         {
             try
@@ -226,8 +226,8 @@ internal static class HpFontCatalog
                 {
                     int count = fallbackList.Count;
                     for (int i = 0; i < count; i++)
-            {
-                var item = fallbackList[i];
+                    {
+                        var item = fallbackList[i];
                         if (item == null) continue;
 
                         if (string.Equals(item.name, NOTO_ASSET_NAME, StringComparison.Ordinal))
@@ -249,7 +249,6 @@ internal static class HpFontCatalog
             Register(NOTO_KEY, noto, "Noto");
         }
     }
-
 
     /// <summary>
     /// Ignores null fonts, empty keys and keys already present. The first asset registered for a
