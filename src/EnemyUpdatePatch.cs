@@ -59,19 +59,19 @@ internal static class EnemyUpdatePatch
 
         if (ModConfig.DisplayMode == HpDisplayMode.Numeric)
         {
-            TextMeshProUGUI? tmp = ctx.NumericText;
-            if (tmp == null)
+            TextMeshProUGUI? numericText = ctx.NumericText;
+            if (numericText == null)
                 return;
             var font = HpFontCatalog.GetFontAsset(ModConfig.FontName);
             // The font is only swapped when it differs, because ForceMeshUpdate rebuilds the text
             // mesh and is costly to run every frame.
-            if (tmp.font != font)
+            if (numericText.font != font)
             {
-                tmp.font = font;
-                tmp.ForceMeshUpdate();
+                numericText.font = font;
+                numericText.ForceMeshUpdate();
             }
-            tmp.text = EnemyHpUtil.FormatHealthValue(hp);
-            tmp.color = HpPalette.FromPercent(percent);
+            numericText.text = EnemyHpUtil.FormatHealthValue(hp);
+            numericText.color = HpPalette.FromPercent(percent);
             return;
         }
 
@@ -79,11 +79,11 @@ internal static class EnemyUpdatePatch
         RectTransform? barFillRect = ctx.BarFillRect;
         if (barFill == null || barFillRect == null)
             return;
-        var stage = barFillRect.sizeDelta;
+        var fillSize = barFillRect.sizeDelta;
         // The fill width is a share of the full width. For example, a full width of 100 at 35%
         // gives 35. Clamping keeps it between 0 and the full width.
-        stage.x = ctx.BarFullWidth * Mathf.Clamp01(percent);
-        barFillRect.sizeDelta = stage;
+        fillSize.x = ctx.BarFullWidth * Mathf.Clamp01(percent);
+        barFillRect.sizeDelta = fillSize;
         barFill.color = HpPalette.FromPercent(percent);
     }
 }

@@ -118,9 +118,9 @@ internal static class EnemyInitPatch
         {
             // If adding LookAtCamera throws, manual billboarding is used. The flag is global and
             // reflects the most recently created enemy.
-            var ltsc = uiGO.AddComponent<LookAtCamera>();
-            ltsc.xzOnly = true;
-            ltsc.invert = true;
+            var lookAtCamera = uiGO.AddComponent<LookAtCamera>();
+            lookAtCamera.xzOnly = true;
+            lookAtCamera.invert = true;
             ModCore.UseManualBillboard = false;
         }
         catch (Exception ex)

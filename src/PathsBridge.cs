@@ -9,13 +9,13 @@ internal static class PathsBridge
 
     public static string EnsureUserDataDir()
     {
-        var d = UserDataDir;
+        var dir = UserDataDir;
         // A failure to create the directory is swallowed, so the returned path may not exist.
-        if (!Directory.Exists(d))
+        if (!Directory.Exists(dir))
         {
             try
             {
-                Directory.CreateDirectory(d);
+                Directory.CreateDirectory(dir);
             }
             catch
             {
@@ -23,6 +23,6 @@ internal static class PathsBridge
             }
         }
 
-        return d;
+        return dir;
     }
 }
