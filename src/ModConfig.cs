@@ -26,7 +26,7 @@ internal static class ModConfig
 
     private const HpColorScheme COLOR_SCHEME_DEFAULT = HpColorScheme.Classic;
     private const HpDisplayMode DISPLAY_MODE_DEFAULT = HpDisplayMode.Numeric;
-    private const string FONT_DEFAULT = "Default";
+    private const string FONT_DEFAULT = HpFontCatalog.DEFAULT_KEY;
 
     private static float _scale = SCALE_DEFAULT;
     private static float _verticalOffset = OFFSET_DEFAULT;
